@@ -993,8 +993,7 @@ namespace CyreZo
 				//PUK Specified
 				string strCommandToSend = "AT+CPIN=\"";
 				// In the PUK state the command is AT+CPIN="<puk>" or, with a new PIN,
-				// AT+CPIN="<puk>","<newpin>". If the SIM state also shows a PIN need, the code is
-				// appended a second time by the next block.
+				// AT+CPIN="<puk>","<newpin>".
 				if(objSIMState.getStatus(SIMStateType.SIM_NEEDS_PUK))
 				{
 					strCommandToSend += strCurrentPINPUK.ToString();
@@ -1006,7 +1005,9 @@ namespace CyreZo
 				//PIN Specified
 				if(objSIMState.getStatus(SIMStateType.SIM_NEEDS_PIN))
 				{
-					strCommandToSend += strCurrentPINPUK.ToString();
+					// A PUK-locked SIM shows a PIN need too; its code is already in the command.
+					if(!blnPINRequired)
+						strCommandToSend += strCurrentPINPUK.ToString();
 					// A PIN state overrides the PUK path, so after success the flags are set as
 					// for a PIN entry.
 					blnPINRequired = false;
