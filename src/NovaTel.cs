@@ -1159,8 +1159,8 @@ namespace CyreZo
 				{
 					System.Threading.Monitor.Exit(this);
 				}
-				// The AT+CMGD argument is the flag digit 0-4 alone. An SMSFlag outside these cases
-				// sends "AT+CMGD=" with no argument. intSMSNumber is not used.
+				// The AT+CMGD arguments are intSMSNumber and the flag digit 0-4. An SMSFlag outside
+				// these cases sends the index with an empty flag.
 				switch(intFlagType)
 				{	
 					case SMSFlag.ALL:
@@ -1195,7 +1195,7 @@ namespace CyreZo
 				}
 				//Sending command
 				strCommandToSend = "AT+CMGD=";
-				strCommandToSend += strFlag;
+				strCommandToSend += intSMSNumber.ToString() + "," + strFlag;
 				strCommandToSend += "\r\n";
 
 				WriteToPort(strCommandToSend, TIMEOUT_VALUE,ref strBuffer);
