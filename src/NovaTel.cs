@@ -1597,7 +1597,7 @@ namespace CyreZo
 					indexload=strResponse.IndexOf(",",endindex)+1;
 					endindex=strResponse.IndexOf("\n",indexload);
 					keyval=strResponse.Substring(indexload,endindex-indexload);
-					retVal.UsedLocations =  int.Parse(keyval);
+					retVal.TotalLocations =  int.Parse(keyval);
 				}
 			}
 			catch(Exception exp)
@@ -1623,7 +1623,50 @@ namespace CyreZo
 
 		bool IPhonebook.DeleteEntry(int intEntryNumber)
 		{
-			return true;
+			bool blnIsPerformed = false;
+			string strCommandToSend,strResponse="";
+
+			try
+			{
+				try
+				{
+					System.Threading.Monitor.Enter(this);
+					isCriticalActRunning = true;
+				}
+				finally
+				{
+					System.Threading.Monitor.Exit(this);
+				}
+
+				// AT+CPBW with the index alone deletes the entry at that index.
+				strCommandToSend = "AT+CPBW=";
+				strCommandToSend += intEntryNumber.ToString();
+				strCommandToSend += "\r\n";
+
+				WriteToPort(strCommandToSend, TIMEOUT_VALUE,ref strResponse);
+
+				if(strResponse.IndexOf("OK")>=0)
+					blnIsPerformed = true;
+			}
+			catch(Exception exp)
+			{
+				objHandler.Log(exp, "CyreZo");
+
+				throw new PhonebookException(50603,"Deleting PhoneBook Entry Error Occured",exp);
+			}
+			finally
+			{
+				try
+				{
+					System.Threading.Monitor.Enter(this);
+					isCriticalActRunning = false;
+				}
+				finally
+				{
+					System.Threading.Monitor.Exit(this);
+				}
+			}
+			return blnIsPerformed;
 		}
 
 		PhonebookCollection IPhonebook.GetEntries()
