@@ -809,11 +809,13 @@ namespace CyreZo
 
 		public override bool PauseProcess()
 		{
+			stopThread();
 			return true;
 		}
 
 		public override bool ResumeProcess()
 		{
+			startThread();
 			return true;
 		}
 
@@ -1831,8 +1833,8 @@ namespace CyreZo
 				if(tempResponse1.Length > 0)
 				{
 					// One network per line between the first part and the last three.
-					retVal = new Gen25Network[tempResponse1.Length - 3];
-					for(int i = 1 ; i <= tempResponse1.Length -3; i++)
+					retVal = new Gen25Network[tempResponse1.Length - 4];
+					for(int i = 1 ; i < tempResponse1.Length -3; i++)
 					{
 						retVal[i-1] = new Gen3Network();
 						tempResponse = tempResponse1[i].ToString();
@@ -1867,8 +1869,8 @@ namespace CyreZo
 
 						//Get Mobile Country Name
 						endIndex=tempResponse2[3].Length;
-						retVal[i-1].MCC = tempResponse2[3].Substring(4,2);
-						retVal[i-1].MNC = tempResponse2[3].Substring(1,endIndex-5);
+						retVal[i-1].MCC = tempResponse2[3].Substring(1,endIndex-5);
+						retVal[i-1].MNC = tempResponse2[3].Substring(4,2);
 					}
 				}
 			}
