@@ -45,27 +45,33 @@ static pthread_mutex_t port = PTHREAD_MUTEX_INITIALIZER;
 static char *reply;
 static size_t reply_length;
 
+static void append(const char *format, va_list args)
+{
+	char text[1024];
+	vsnprintf(text, sizeof text, format, args);
+	reply = realloc(reply, reply_length + strlen(text) + 1);
+	strcpy(reply + reply_length, text);
+	reply_length += strlen(text);
+}
+
 static void add(const char *format, ...)
 {
-	char line[1024];
 	va_list args;
 	va_start(args, format);
-	vsnprintf(line, sizeof line, format, args);
+	append(format, args);
 	va_end(args);
-	reply = realloc(reply, reply_length + strlen(line) + 1);
-	strcpy(reply + reply_length, line);
-	reply_length += strlen(line);
 }
 
 /* An information line; a reply's lines follow one opening CRLF, each ended by its own */
 static void info(const char *format, ...)
 {
-	char line[1024];
 	va_list args;
+	if (reply_length == 0)
+		add("\r\n");
 	va_start(args, format);
-	vsnprintf(line, sizeof line, format, args);
+	append(format, args);
 	va_end(args);
-	add("%s%s\r\n", reply_length == 0 ? "\r\n" : "", line);
+	add("\r\n");
 }
 
 static void ok(void) { add("\r\nOK\r\n"); }
