@@ -1833,7 +1833,7 @@ namespace CyreZo
 				if(tempResponse1.Length > 0)
 				{
 					// One network per line between the first part and the last three.
-					retVal = new Gen25Network[tempResponse1.Length - 4];
+					retVal = new Gen25Network[Math.Max(tempResponse1.Length - 4, 0)];
 					for(int i = 1 ; i < tempResponse1.Length -3; i++)
 					{
 						retVal[i-1] = new Gen3Network();

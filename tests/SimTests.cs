@@ -51,6 +51,7 @@ namespace CyreZo.Tests
 				Thread.Sleep(3000);
 				Assert.Equal(NetworkType.Gen25, objModem.NovaTel.ActiveType);
 				Assert.Equal(NetworkStateType.Disabled, objModem.NovaTel.ActiveState);
+				Assert.Empty(((INetworkSelection)objModem.NovaTel).ScanForNetworks());
 			}
 		}
 	}
