@@ -1754,7 +1754,7 @@ namespace CyreZo
 			string strCommandToSend,strResponse="";
 		
 			//Commandstring...
-			strCommandToSend =  "AT+CPBW="+",";
+			strCommandToSend =  "AT+CPBW=";
 			strCommandToSend += ",\"";
 			strCommandToSend += objEntryDetails.Phone.ToString();
 			strCommandToSend += "\",,\"";

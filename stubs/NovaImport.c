@@ -373,6 +373,12 @@ static void phonebook_commands(const char *command, const char *upper)
 			ok();
 			return;
 		}
+		/* <index>,<number>,<type>,<text>: a number in another field is refused */
+		const char *field = strchr(command, ',');
+		if (field == NULL || field[1] != '"') {
+			error();
+			return;
+		}
 		for (int i = 1; index == 0 && i <= MAX_ENTRIES; i++)
 			if (m.entries[i].number[0] == '\0')
 				index = i;
