@@ -626,7 +626,9 @@ namespace CyreZo
 				if(isConnected)
 					onConnectionStateChanged(m_NetworkType,10204,"Network disconnected.");
 				// The removal event 10603 with state Disabled is raised on every close, successful
-				// or not.
+				// or not. The state is kept as Disabled, so the poll thread of a later open reports
+				// the network again.
+				m_netState = NetworkStateType.Disabled;
 				onNetworkStateChanged(m_NetworkType, 10603, "Device Removed", NetworkStateType.Disabled);
 			}
 
@@ -717,6 +719,16 @@ namespace CyreZo
 					// isSimReady is set before the SIM is queried. GetSimStatus does not change
 					// it.
 					isSimReady = true;
+					// CloseDevice aborts the poll thread and disposes the dial-up connection, so
+					// a device opened again after a close gets new ones.
+					if(closingDevice)
+					{
+						closingDevice = false;
+						refToRASCon = new RASConnection("NovaTel Dialup");
+						refToRASCon.TrafficOccurred += new TrafficOccurredDelegate(refToRASCon_TrafficOccurred);
+						thrdNovaTel = new Thread(new ThreadStart(runNovaTelProcess));
+						thrdNovaTel.Name = "NovaTel Thread";
+					}
 				}
 				finally
 				{

@@ -35,7 +35,7 @@ namespace CyreZo.Tests
 	public class DeviceLifecycleTests
 	{
 		[Fact]
-		public void CloseDeviceHangsUpThenRaisesDisabled()
+		public void CloseDeviceHangsUpThenRaisesDisabledAndOpenDeviceStartsAgain()
 		{
 			using(Modem objModem = new Modem())
 			{
@@ -43,11 +43,17 @@ namespace CyreZo.Tests
 				((IConnection)objModem.NovaTel).Connect(Modem.Profile("*99#"));
 
 				Assert.True(objModem.NovaTel.CloseDevice());
-				objModem.Closed = true;
 
 				Assert.True(objModem.WaitFor("NetworkStateChanged Gen3 10603 Disabled", 5));
 				Assert.True(objModem.IndexOf("Connection 10204") >= 0);
 				Assert.True(objModem.IndexOf("Connection 10204") < objModem.IndexOf("NetworkStateChanged Gen3 10603"));
+
+				//The host opens the modem again once it is back.
+				objModem.Events.Clear();
+				objModem.NovaTel.OpenDevice();
+				Assert.True(objModem.WaitFor("NetworkStateChanged Gen3 10602", 10));
+				((IConnection)objModem.NovaTel).Connect(Modem.Profile("*99#"));
+				Assert.True(objModem.WaitFor("Traffic", 5));
 			}
 		}
 
