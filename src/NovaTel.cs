@@ -1809,8 +1809,8 @@ namespace CyreZo
 
 		Network[] INetworkSelection.ScanForNetworks()
 		{
-			// This array is replaced once the reply has been split. If the scan throws, the 20
-			// empty slots are returned.
+			// This array is replaced once the reply has been split. A reply that cannot be read
+			// throws ZMException 10403.
 			Gen25Network[] retVal = new Gen25Network[20];
 			string strCommandToSend;
 			string tempResponse;
@@ -1889,6 +1889,8 @@ namespace CyreZo
 			catch (Exception exp)
 			{
 				objHandler.Log(exp, "CyreZo");
+
+				throw new ZMException(10403,"Scanning Networks Error Occured",exp);
 			}
 			finally
 			{

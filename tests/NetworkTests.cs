@@ -87,4 +87,17 @@ namespace CyreZo.Tests
 			Thread.Sleep(1500);
 		}
 	}
+
+	public class NetworkScanTests
+	{
+		[Fact]
+		public void ScanForNetworksThrowsOnAReplyItCannotRead()
+		{
+			//The comma in the name shifts the fields of its +COPS line.
+			using(Modem objModem = new Modem("operator 1 23420 Net, Two"))
+			{
+				Assert.Throws<ZMException>(delegate { ((INetworkSelection)objModem.NovaTel).ScanForNetworks(); });
+			}
+		}
+	}
 }
