@@ -640,19 +640,21 @@ namespace CyreZo
 
 		public override void RefreshDeviceData()
 		{
+			bool blnIsBusySet = false;
 			try
 			{
 				try
 				{
 					// Identification is read only when no other operation holds the modem.
-					// Otherwise the call does nothing, but the finally block still clears the
-					// flag.
+					// Otherwise the call does nothing, and the finally block leaves the flag to
+					// the operation that set it.
 					if(!isCriticalActRunning && isReady)
 					{
 						try
 						{
 							System.Threading.Monitor.Enter(this);
 							isCriticalActRunning = true;
+							blnIsBusySet = true;
 						}
 						finally
 						{
@@ -688,7 +690,8 @@ namespace CyreZo
 				try
 				{
 					System.Threading.Monitor.Enter(this);
-					isCriticalActRunning = false;
+					if(blnIsBusySet)
+						isCriticalActRunning = false;
 				}
 				finally
 				{
