@@ -33,7 +33,6 @@ namespace CyreZo.Tests
 		public NovaTel NovaTel = new NovaTel();
 		public PCCardModem Device = new PCCardModem();
 		public ArrayList Events = ArrayList.Synchronized(new ArrayList());
-		public bool Closed;
 		private string m_strStateFile = Path.GetTempFileName();
 
 		public Modem(params string[] strExtraLines) : this(true, strExtraLines)
@@ -104,8 +103,7 @@ namespace CyreZo.Tests
 
 		public virtual void Dispose()
 		{
-			if(!Closed)
-				NovaTel.CloseDevice();
+			NovaTel.CloseDevice();
 			File.Delete(m_strStateFile);
 		}
 	}
