@@ -7,8 +7,8 @@ namespace CyreZo
 	{
 		event StateChangedDelegate SIMSecurityEventOccurred;
 		SIMStateTypes SIMStatus { get; set; }
-		bool EnableCredentials(bool m_blnEnabled, string m_strPinValue);
-		bool ChangeCredentials(string m_strCurrentPin, string m_strNewPin);
+		bool EnableCredentials(bool blnEnabled, string strPinValue);
+		bool ChangeCredentials(string strCurrentPin, string strNewPin);
 		bool EnterCredentials(string strCurrentPINPUK, string strNewPin);
 	}
 

@@ -875,7 +875,7 @@ namespace CyreZo
 			}
 		}
 
-		bool ISIM.EnableCredentials(bool m_blnEnabled, string m_strPinValue)
+		bool ISIM.EnableCredentials(bool blnEnabled, string strPinValue)
 		{
 			bool blnIsPerformed = false;		//Returning variable. true, if success
 
@@ -894,12 +894,12 @@ namespace CyreZo
 				string strResponse="";
 
 				//Sending command
-				if(m_blnEnabled)
+				if(blnEnabled)
 					strCommandToSend = "AT+CLCK=\"SC\",1,\"";
 				else
 					strCommandToSend = "AT+CLCK=\"SC\",0,\"";
 
-				strCommandToSend += m_strPinValue.ToString();
+				strCommandToSend += strPinValue.ToString();
 				strCommandToSend += "\"\r\n";
 				
 				WriteToPort(strCommandToSend, TIMEOUT_VALUE,ref strResponse);
@@ -933,7 +933,7 @@ namespace CyreZo
 			return blnIsPerformed;
 		}
 
-		bool ISIM.ChangeCredentials(string m_strCurrentPin, string m_strNewPin)
+		bool ISIM.ChangeCredentials(string strCurrentPin, string strNewPin)
 		{
 			bool blnIsPerformed = false;		//Returning variable; true, if success
 
@@ -955,9 +955,9 @@ namespace CyreZo
 				// AT+CPWD "SC" changes the SIM PIN from the first value to the second. Example:
 				// AT+CPWD="SC","1234","4321".
 				strCommandToSend = "AT+CPWD=\"SC\",\"";
-				strCommandToSend += m_strCurrentPin.ToString();
+				strCommandToSend += strCurrentPin.ToString();
 				strCommandToSend += "\",\"";
-				strCommandToSend += m_strNewPin.ToString();
+				strCommandToSend += strNewPin.ToString();
 				strCommandToSend += "\"\r\n";
 
 				WriteToPort(strCommandToSend, TIMEOUT_VALUE,ref strResponse);
@@ -1329,17 +1329,15 @@ namespace CyreZo
 				//Checking for the response
 				if(strBuffer.IndexOf("OK")>=0 && strBuffer.IndexOf(",") >= 0)
 				{
-					string m_strBuffer = strBuffer;		//The response passed to decoder
-
 					// The newline search starts at offset 14, so any line break before that offset
 					// is skipped. The PDU is taken as the line after the first newline found from
 					// there. The -1 on the end index drops the carriage return in front of the
 					// next line feed.
-					int m_intStartIndex=m_strBuffer.IndexOf("\n",14)+1;
-					int m_intEndIndex=m_strBuffer.IndexOf("\n",m_intStartIndex)-1;
-					m_strBuffer = m_strBuffer.Substring(m_intStartIndex,m_intEndIndex-m_intStartIndex);
+					int intStartIndex=strBuffer.IndexOf("\n",14)+1;
+					int intEndIndex=strBuffer.IndexOf("\n",intStartIndex)-1;
+					strBuffer = strBuffer.Substring(intStartIndex,intEndIndex-intStartIndex);
 
-					objSms = SMSInfo.ConvertFromPDU(m_strBuffer);
+					objSms = SMSInfo.ConvertFromPDU(strBuffer);
 				}
 			}
 			catch (Exception exp)
@@ -2079,8 +2077,8 @@ namespace CyreZo
 
 			objHandler.Log(LogInfoLevel.FLOW ,"Network Name : "+objLocalDetailsofNetwork.Name +
 				"Network Type : " + m_NetworkType.ToString(),"CyreZo");
-			Gen25NetworkProfile m_objProfile = new Gen25NetworkProfile();
-			Gen3NetworkProfile m_objProfileGen3 = new Gen3NetworkProfile();
+			Gen25NetworkProfile objProfile = new Gen25NetworkProfile();
+			Gen3NetworkProfile objProfileGen3 = new Gen3NetworkProfile();
 			blnIsPerformed = false;
 
 			try
@@ -2103,18 +2101,18 @@ namespace CyreZo
 					// back to treating it as Gen25.
 					if(m_NetworkType == NetworkType.Automatic)
 					{
-						m_objProfileGen3 = (Gen3NetworkProfile)profile;
+						objProfileGen3 = (Gen3NetworkProfile)profile;
 						blnIsGen3 = true;
 					}
 				}
 				catch(Exception)
 				{
-					m_objProfile = (Gen25NetworkProfile)profile;
+					objProfile = (Gen25NetworkProfile)profile;
 				}
 				if(m_NetworkType == NetworkType.Gen3)
-					m_objProfileGen3 = (Gen3NetworkProfile)profile;
+					objProfileGen3 = (Gen3NetworkProfile)profile;
 				else if(m_NetworkType == NetworkType.Gen25)
-					m_objProfile = (Gen25NetworkProfile)profile;
+					objProfile = (Gen25NetworkProfile)profile;
 				
 				//Networkstate changes
 				onConnectionStateChanged (m_NetworkType,10207, "Authenticating...");
