@@ -1720,7 +1720,7 @@ namespace CyreZo
 				for(int i = 1; i < tempResponse.Length-3; i++)
 				{
 					ourEntries = new PhonebookEntry(0,"",0,"");
-					strResponse = tempResponse[i].ToString();
+					strResponse = tempResponse[i];
 					entries = strResponse.Split(keyval.ToCharArray());
 
 					//Index follows the ": " of the response prefix
@@ -1850,7 +1850,7 @@ namespace CyreZo
 					for(int i = 1 ; i < tempResponse1.Length -3; i++)
 					{
 						retVal[i-1] = new Gen3Network();
-						tempResponse = tempResponse1[i].ToString();
+						tempResponse = tempResponse1[i];
 						
 						string[] tempResponse2 = tempResponse.Split(strValue.ToCharArray());
 					
@@ -2971,7 +2971,7 @@ namespace CyreZo
 				// The PDP context is always context 1 of type IP. The APN is written inside
 				// quotes, followed by an empty address field.
 				if(m_NetworkType == NetworkType.Gen3)
-					strCommandToSend += ((Gen25NetworkProfile)((Gen3NetworkProfile)profile)).NetworkInformation.APN;
+					strCommandToSend += ((Gen3NetworkProfile)profile).NetworkInformation.APN;
 				else
 					strCommandToSend += ((Gen25NetworkProfile)profile).NetworkInformation.APN;
 				
@@ -2980,7 +2980,7 @@ namespace CyreZo
 				// The compression flags are written inverted: a profile value of false sends 1 and
 				// true sends 0.
 				if(m_NetworkType == NetworkType.Gen3)
-					if(!((Gen25NetworkProfile)((Gen3NetworkProfile)profile)).NetworkInformation.DataCompression)
+					if(!((Gen3NetworkProfile)profile).NetworkInformation.DataCompression)
 						strCommandToSend += "1,";
 					else
 						strCommandToSend += "0,";
@@ -2992,7 +2992,7 @@ namespace CyreZo
 
 
 				if(m_NetworkType == NetworkType.Gen3)
-					if(!((Gen25NetworkProfile)((Gen3NetworkProfile)profile)).NetworkInformation.HeaderCompression)
+					if(!((Gen3NetworkProfile)profile).NetworkInformation.HeaderCompression)
 						strCommandToSend += "1";
 					else
 						strCommandToSend += "0";
