@@ -1686,10 +1686,10 @@ namespace CyreZo
 
 		PhonebookCollection IPhonebook.GetEntries()
 		{
-			PhonebookEntry ourEntries;
+			PhonebookEntry objEntry;
 			PhonebookCollection retVal = new PhonebookCollection();
 			string strCommandToSend,strResponse,keyval;
-			string[] tempResponse, entries;
+			string[] strLines, strFields;
 			char[]  keychar;
 			int indexload;
 			int endindex;
@@ -1712,33 +1712,33 @@ namespace CyreZo
 				// Only entries 1 to 250 are requested.
 				strCommandToSend = "AT+CPBR=1,250\r\n";
 				WriteToPort(strCommandToSend, TIMEOUT_VALUE,ref strResponse);
-				tempResponse = strResponse.Split(keychar);
+				strLines = strResponse.Split(keychar);
 				keyval=",";
 				
 				// The first split part is skipped, and so are the last three, which are taken as
 				// the trailing blank lines and OK.
-				for(int i = 1; i < tempResponse.Length-3; i++)
+				for(int i = 1; i < strLines.Length-3; i++)
 				{
-					ourEntries = new PhonebookEntry(0,"",0,"");
-					strResponse = tempResponse[i];
-					entries = strResponse.Split(keyval.ToCharArray());
+					objEntry = new PhonebookEntry(0,"",0,"");
+					strResponse = strLines[i];
+					strFields = strResponse.Split(keyval.ToCharArray());
 
 					//Index follows the ": " of the response prefix
-					indexload = entries[0].IndexOf(":",0) + 2;
-					endindex = entries[0].Length - indexload;
-					ourEntries.Index = Int32.Parse(entries[0].Substring(indexload,endindex));
+					indexload = strFields[0].IndexOf(":",0) + 2;
+					endindex = strFields[0].Length - indexload;
+					objEntry.Index = Int32.Parse(strFields[0].Substring(indexload,endindex));
 
-					endindex = entries[1].Length;
+					endindex = strFields[1].Length;
 					// Substring(1, length-2) strips the surrounding quotes from the number.
-					ourEntries.Phone = entries[1].Substring(1,endindex-2);
+					objEntry.Phone = strFields[1].Substring(1,endindex-2);
 
-					ourEntries.TypeOfPhoneNumber = int.Parse(entries[2]);
+					objEntry.TypeOfPhoneNumber = int.Parse(strFields[2]);
 
-					endindex = entries[3].Length;
+					endindex = strFields[3].Length;
 					// Length-3 strips both quotes and the trailing '\r' from the name. A comma
 					// inside a name splits it, and only its first part is kept.
-					ourEntries.Identifier = entries[3].Substring(1,endindex-3);
-					retVal.Add(ourEntries);
+					objEntry.Identifier = strFields[3].Substring(1,endindex-3);
+					retVal.Add(objEntry);
 				}
 			}
 			catch(Exception exp)
@@ -1814,8 +1814,8 @@ namespace CyreZo
 			// throws ZMException 10403.
 			Gen25Network[] retVal = new Gen25Network[20];
 			string strCommandToSend;
-			string tempResponse;
-			string[] tempResponse1;
+			string strLine;
+			string[] strLines;
 			char[] keychar;
 			int indexLoad, endIndex; 
 			string strValue, strBuffer = "";
@@ -1840,26 +1840,26 @@ namespace CyreZo
 				// for a full radio search.
 				WriteToPort(strCommandToSend, 100000 ,ref strBuffer);
 
-				tempResponse1 = strBuffer.Split(keychar);
+				strLines = strBuffer.Split(keychar);
 				strValue = ",";
 
-				if(tempResponse1.Length > 0)
+				if(strLines.Length > 0)
 				{
 					// One network per line between the first part and the last three.
-					retVal = new Gen25Network[Math.Max(tempResponse1.Length - 4, 0)];
-					for(int i = 1 ; i < tempResponse1.Length -3; i++)
+					retVal = new Gen25Network[Math.Max(strLines.Length - 4, 0)];
+					for(int i = 1 ; i < strLines.Length -3; i++)
 					{
 						retVal[i-1] = new Gen3Network();
-						tempResponse = tempResponse1[i];
+						strLine = strLines[i];
 						
-						string[] tempResponse2 = tempResponse.Split(strValue.ToCharArray());
+						string[] strFields = strLine.Split(strValue.ToCharArray());
 					
-						indexLoad = tempResponse2[0].IndexOf(":",0)+2;
-						endIndex = tempResponse2[0].Length-indexLoad;
+						indexLoad = strFields[0].IndexOf(":",0)+2;
+						endIndex = strFields[0].Length-indexLoad;
 
 						// The status digit after "+COPS: " maps 1 to Connected, 2 to Roaming and 3
 						// to Connecting. Anything else is Unknown.
-						switch(int.Parse(tempResponse2[0].Substring(indexLoad,endIndex)))
+						switch(int.Parse(strFields[0].Substring(indexLoad,endIndex)))
 						{
 							case 1:
 								retVal[i-1].State=NetworkStateType.Connected;
@@ -1875,15 +1875,15 @@ namespace CyreZo
 								break;
 						}
 						//Get Network Name
-						endIndex=tempResponse2[1].Length;
+						endIndex=strFields[1].Length;
 						// The name field has its quotes stripped the same way as the phonebook
 						// number.
-						retVal[i-1].Name = tempResponse2[1].Substring(1,endIndex-2);
+						retVal[i-1].Name = strFields[1].Substring(1,endIndex-2);
 
 						//Get Mobile Country Name
-						endIndex=tempResponse2[3].Length;
-						retVal[i-1].MCC = tempResponse2[3].Substring(1,endIndex-5);
-						retVal[i-1].MNC = tempResponse2[3].Substring(4,2);
+						endIndex=strFields[3].Length;
+						retVal[i-1].MCC = strFields[3].Substring(1,endIndex-5);
+						retVal[i-1].MNC = strFields[3].Substring(4,2);
 					}
 				}
 			}
