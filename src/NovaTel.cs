@@ -2501,7 +2501,6 @@ namespace CyreZo
 				string strCommandToSend;
 				int intPDULength;
 				string[] objsAllSms;
-				SMSInfo objeachSms;
 				string strValue = "\n";
 				
 				switch(intFlagType)
@@ -2551,14 +2550,11 @@ namespace CyreZo
 						//Every second line after the header holds a PDU
 						for(int i = 2; i < objsAllSms.Length - 3; i+=2)
 						{
-							retVal[i-2-c] = new SMSInfo();
-							objeachSms = new SMSInfo();
 							// Each split line still ends in '\r'. The PDU is the line minus its
 							// last character.
 							intPDULength = objsAllSms[i].Length - 1;
 							strBuffer = objsAllSms[i].Substring(0, intPDULength);
-							objeachSms = SMSInfo.ConvertFromPDU(strBuffer);
-							retVal[i-2-c] = objeachSms;
+							retVal[i-2-c] = SMSInfo.ConvertFromPDU(strBuffer);
 							c++;
 						}
 						if(c == 0)
